@@ -241,11 +241,11 @@ internal static class Extras
         var b = new StringBuilder();
         b.AppendLine(Fmt.Heading("Right now", rich));
         b.AppendLine(Dir("North", p.z));
-        // South and East are the negative axes, so each is measured against the same positive
+        // South and West are the negative axes, so each is measured against the same positive
         // line.
         b.AppendLine(Dir("South", -p.z));
-        b.AppendLine(Dir("East", -p.x));
-        b.AppendLine(Dir("West", p.x));
+        b.AppendLine(Dir("East", p.x));
+        b.AppendLine(Dir("West", -p.x));
         if (noMap)
             b.AppendLine(Pair("No Map on this world",
                 Met(Achievements.IsCleanNoMap() ? "yes, it counts here" : "no, nothing counts here",
