@@ -221,6 +221,7 @@ public class Inventory
 {
 	public List<ItemDrop.ItemData> m_inventory = new();
 
+	[MethodImpl(MethodImplOptions.NoInlining)]
 	public bool AnyCheatedItem() => m_inventory.Any(item => item.m_cheated);
 }
 
