@@ -13,14 +13,14 @@ public enum DifficultyRequirement { Any, VeryEasy, Easy, Normal, Hard, VeryHard 
 // The piece-tag stats run in the order of Piece.UsageTagFlags.
 public enum PlayerStatType
 {
-	Deaths, Builds, Crafts, PlayerSpawn, PickableHarvest, SmallPickableHarvest, OreHarvest,
+	Deaths, Crafts, PlayerSpawn, PickableHarvest, SmallPickableHarvest, OreHarvest,
 	Tree, TreeTier0, TreeTier1, TreeTier2, TreeTier3, Day_streaks, Day_streaks_max,
 	Piece_tagCultivation, Piece_tagVillage, Piece_tagHouse, Piece_tagDefense, Piece_tagComfort
 }
 
 public class Skills
 {
-	public enum SkillType { None, Swords, Axes, Pickaxes }
+	public enum SkillType { None, Axes }
 }
 
 public class Game : MonoBehaviour
@@ -48,7 +48,7 @@ public class PlayerProfile
 {
 	public static bool s_bypassCheatChecks;
 	public bool m_usedCheats;
-	// One stats bucket for each DifficultyRequirement; Any holds them all.
+	// One stats bucket for each DifficultyRequirement, by its value; GetStat reads the Any bucket.
 	public PlayerStats[] m_playerStats = Enum.GetValues<DifficultyRequirement>().Select(_ => new PlayerStats()).ToArray();
 
 	public float GetStat(PlayerStatType type) => m_playerStats[0].m_stats.GetValueOrDefault(type);
