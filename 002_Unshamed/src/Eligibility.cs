@@ -1,5 +1,4 @@
 using System;
-using UnityEngine;
 
 namespace Unshamed
 {
@@ -37,7 +36,7 @@ static class Eligibility
         bool m_usedCheats = Game.instance.GetPlayerProfile().m_usedCheats;
         // With no local player, items count as not cheated and the inventory is never read.
         bool m_cheated    = Player.m_localPlayer
-            && ((Humanoid)Player.m_localPlayer).GetInventory().AnyCheatedItem();
+            && Player.m_localPlayer.GetInventory().AnyCheatedItem();
         string why = $"m_usedCheats {m_usedCheats}, cheated world {WorldCheated()}, cheated items {m_cheated}, "
                    + $"Game.isModded {Game.isModded}, vanilla bypass {VanillaBypass}";
         return why + (UnshamedPlugin.On(UnshamedPlugin.IgnoreCheatFlags)

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using BepInEx.Configuration;
 
 namespace Unshamed.Guide;
 
@@ -103,7 +102,7 @@ internal static class Extras
             // has to go over the sum of what was required.
             float score = 0, needScore = 0;
             b.AppendLine(Fmt.Heading("Right now", rich));
-            b.AppendLine(Fmt.Dim($"Your pieces loaded around you, as of the last one you placed.", rich));
+            b.AppendLine(Fmt.Dim("Your pieces loaded around you, as of the last one you placed.", rich));
             foreach (var (label, _, stat, need) in needed)
             {
                 // A stat past the end of the array reads as 0 held.
@@ -171,7 +170,6 @@ internal static class Extras
             ? ObjectDB.instance.m_items
                 .Select(i => i ? i.GetComponent<ItemDrop>() : null)
                 .Where(i => i && i.m_itemData.m_shared.m_skillType == Skills.SkillType.Axes)
-                .Cast<ItemDrop>()
                 .ToList()
             : [];
 

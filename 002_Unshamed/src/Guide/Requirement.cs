@@ -1,6 +1,3 @@
-using System;
-using UnityEngine;
-
 namespace Unshamed.Guide;
 
 /// One requirement row, what the visitor has against what the card needs.
