@@ -33,11 +33,11 @@ static class Eligibility
         // Unity's null check; returning here keeps GetPlayerProfile from running before a game
         // exists.
         if (!Game.instance) { return "no game instance yet"; }
-        bool m_usedCheats = Game.instance.GetPlayerProfile().m_usedCheats;
+        bool usedCheats = Game.instance.GetPlayerProfile().m_usedCheats;
         // With no local player, items count as not cheated and the inventory is never read.
-        bool m_cheated    = Player.m_localPlayer
+        bool cheatedItems = Player.m_localPlayer
             && Player.m_localPlayer.GetInventory().AnyCheatedItem();
-        string why = $"m_usedCheats {m_usedCheats}, cheated world {WorldCheated()}, cheated items {m_cheated}, "
+        string why = $"m_usedCheats {usedCheats}, cheated world {WorldCheated()}, cheated items {cheatedItems}, "
                    + $"Game.isModded {Game.isModded}, vanilla bypass {VanillaBypass}";
         return why + (UnshamedPlugin.On(UnshamedPlugin.IgnoreCheatFlags)
             ? " (recorded, ignored, never cleared)" : "");

@@ -29,7 +29,7 @@ internal static class Messaging
 		// Before localization exists there is nothing to rewrite; the patch below runs this again
 		// once a language is set up.
 		if (Localization.m_instance is not { } ins) return;
-		bool enforce = UnshamedPlugin.On(UnshamedPlugin.IgnoreCheatFlags);
+		bool rewrite = UnshamedPlugin.On(UnshamedPlugin.IgnoreCheatFlags);
 		foreach (KeyValuePair<string, string> kv in Rewrites)
 		{
 			// Keys missing from the loaded language are skipped, so no new translation entries are
@@ -39,7 +39,7 @@ internal static class Messaging
 			if (!Vanilla.ContainsKey(kv.Key)) Vanilla[kv.Key] = ins.m_translations[kv.Key];
 			// Turning the option off writes back the captured original, so toggling repeatedly
 			// stays reversible.
-			ins.m_translations[kv.Key] = enforce ? kv.Value : Vanilla[kv.Key];
+			ins.m_translations[kv.Key] = rewrite ? kv.Value : Vanilla[kv.Key];
 		}
 
 		// Cached lookups would keep showing the old text, so the cache is cleared after every
