@@ -110,7 +110,7 @@ internal static class Extras
                 needScore += need;
                 // Each tag is capped at 115% of its need: a need of 20 with 30 held adds 23 to the
                 // score, with 10 held it adds 10.
-                score += UnityEngine.Mathf.Min(have, need * 1.15f);
+                score += UnityEngine.Mathf.Min(have, need * Requirements.LenientSlack);
                 b.AppendLine(Pair(label, Met($"{have} / {Requirements.Number(need)}", have >= need, rich), rich));
             }
             // The test is strictly greater than, so a score exactly equal to the summed need is
