@@ -16,9 +16,8 @@ public class DemolishEverything : BaseUnityPlugin
 	
 	public void Awake()
 	{
-		Assembly assembly = Assembly.GetExecutingAssembly();
 		Harmony harmony = new(ModGUID);
-		harmony.PatchAll(assembly);
+		harmony.PatchAll(Assembly.GetExecutingAssembly());
 	}
 
 	[HarmonyPatch(typeof(ZNetScene), nameof(ZNetScene.Awake))]
